@@ -17,5 +17,10 @@ namespace ECMCommander.Configuration
         /// Vollstaendige Heuristik.
         /// </summary>
         Full = 2,
+
+        /// <summary>
+        /// Die Entwicklerrechner-Erkennung entscheidet zwischen Full und Off.
+        /// </summary>
+        Auto = 3,
     }
 }
