@@ -85,9 +85,9 @@ namespace Sysworx.Runtime.Wrappers.ELOIndexServerBS
         /// </summary>
         public string StoreDocumentVersion(string id, string fileName, string comment)
         {
-            if (!versionNumbers(id).Any())
-                throw new FileNotFoundException("The repository holds no document " + id + ".");
-            return storeVersion(id, fileName);
+            int[] versions = versionNumbers(id);
+            File.Copy(fileName, versionFile(id, versions.Length == 0 ? 1 : versions.Max() + 1));
+            return id;
         }
 
         /// <summary>
@@ -97,9 +97,7 @@ namespace Sysworx.Runtime.Wrappers.ELOIndexServerBS
         public string StoreDocument(string fileName, string maskName, string name, string description, DateTime documentDate, DateTime insertDate,
             string ownerId, string[] keyNames, string[] keyValues, string parentId, string comment)
         {
-            if (!Directory.Exists(Path.Combine(m_rootFolder, parentId)))
-                throw new DirectoryNotFoundException("The repository holds no folder " + parentId + ".");
-            return storeVersion(Path.Combine(parentId, name), fileName);
+            return StoreDocumentVersion(Path.Combine(parentId, name), fileName, comment);
         }
         #endregion Public Methods
 
@@ -124,13 +122,6 @@ namespace Sysworx.Runtime.Wrappers.ELOIndexServerBS
                 .Where(v => v.Length > 0 && v.All(char.IsDigit))
                 .Select(int.Parse)
                 .ToArray();
-        }
-
-        private string storeVersion(string id, string fileName)
-        {
-            int[] versions = versionNumbers(id);
-            File.Copy(fileName, versionFile(id, versions.Length == 0 ? 1 : versions.Max() + 1));
-            return id;
         }
         #endregion Private Methods
     }
