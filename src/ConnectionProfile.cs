@@ -220,11 +220,21 @@ namespace ECMCommander.Configuration
             set { m_dbDSNName = value; }
         }
 
-        [XmlElement("dbpassword")]
+        /// <summary>
+        /// The usable password. The file holds its encrypted form, DBPasswordEncrypted.
+        /// </summary>
+        [XmlIgnore]
         public string DBPassword
         {
             get { return m_dbPassword; }
             set { m_dbPassword = value; }
+        }
+
+        [XmlElement("dbpassword")]
+        public string DBPasswordEncrypted
+        {
+            get { return EncryptSecret(m_dbPassword); }
+            set { m_dbPassword = DecryptSecret(value); }
         }
 
         [XmlElement("dbusername")]
@@ -368,13 +378,20 @@ namespace ECMCommander.Configuration
         }
 
         /// <summary>
-        /// Client secret.
+        /// Client secret. The file holds its encrypted form, ClientSecretEncrypted.
         /// </summary>
-        [XmlElement("clientsecret")]
+        [XmlIgnore]
         public string ClientSecret
         {
             get { return m_clientSecret; }
             set { m_clientSecret = value; }
+        }
+
+        [XmlElement("clientsecret")]
+        public string ClientSecretEncrypted
+        {
+            get { return EncryptSecret(m_clientSecret); }
+            set { m_clientSecret = DecryptSecret(value); }
         }
 
         /// <summary>
@@ -398,13 +415,21 @@ namespace ECMCommander.Configuration
         }
 
         /// <summary>
-        /// Password for the certificate file.
+        /// Password for the certificate file. The file holds its encrypted form,
+        /// CertificatePasswordEncrypted.
         /// </summary>
-        [XmlElement("certificatepassword")]
+        [XmlIgnore]
         public string CertificatePassword
         {
             get { return m_certificatePassword; }
             set { m_certificatePassword = value; }
+        }
+
+        [XmlElement("certificatepassword")]
+        public string CertificatePasswordEncrypted
+        {
+            get { return EncryptSecret(m_certificatePassword); }
+            set { m_certificatePassword = DecryptSecret(value); }
         }
 
         #endregion Properties
@@ -416,6 +441,23 @@ namespace ECMCommander.Configuration
         public override string ToString()
         {
             return ProfileName;
+        }
+
+        /// <summary>
+        /// The form in which a secret is written to profilemanager.xml: encrypted, or empty.
+        /// </summary>
+        internal static string EncryptSecret(string secret)
+        {
+            return String.IsNullOrEmpty(secret) ? secret : Utils.EncryptPassword(secret);
+        }
+
+        /// <summary>
+        /// The secret from its form in the file. A value written in clear text, as older files
+        /// hold it, comes back unchanged.
+        /// </summary>
+        internal static string DecryptSecret(string storedSecret)
+        {
+            return Utils.IsEncrypted(storedSecret) ? Utils.DecryptPassword(storedSecret) : storedSecret;
         }
         #endregion Public Methods
     }
@@ -541,8 +583,10 @@ namespace ECMCommander.Configuration
         }
 
         /// <summary>
-        /// Never returns null. A missing, unreadable or malformed file yields an empty manager
-        /// bound to fileName, so a following Save replaces that file with the empty configuration.
+        /// Never returns null. A missing or malformed file yields an empty manager bound to
+        /// fileName, so a following Save replaces that file with the empty configuration. A file
+        /// that cannot be read, such as one locked by another process, throws, so that no Save
+        /// overwrites the profiles it holds.
         /// </summary>
         public static ConnectionProfileManager FromFile(string fileName)
         {
@@ -567,7 +611,7 @@ namespace ECMCommander.Configuration
                     ret.m_fileName = fileName;
                 }
             }
-            catch (Exception)
+            catch (InvalidOperationException)
             {
                 ret = new ConnectionProfileManager();
                 ret.m_fileName = fileName;

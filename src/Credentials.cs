@@ -37,14 +37,21 @@ namespace ECMCommander.Configuration
             set { m_profileId = value; }
         }
         /// <summary>
-        /// The setter stores the value exactly as given. Unlike ConnectionProfile.Password, nothing
-        /// is encrypted or decrypted here.
+        /// The usable password, stored exactly as given. The file holds its encrypted form,
+        /// PasswordEncrypted.
         /// </summary>
-        [XmlElement("password")]
+        [XmlIgnore]
         public string Password
         {
             get { return m_password; }
             set { m_password = value; }
+        }
+
+        [XmlElement("password")]
+        public string PasswordEncrypted
+        {
+            get { return ConnectionProfile.EncryptSecret(m_password); }
+            set { m_password = ConnectionProfile.DecryptSecret(value); }
         }
 
         [XmlElement("runas")]

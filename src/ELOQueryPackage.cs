@@ -186,8 +186,9 @@ namespace ECMCommander.Configuration
             if (!String.IsNullOrEmpty(tempFile))
             {
 
-                // The temp file is not deleted after loading.
+                // The temp file is deleted after loading.
                 result = ELOQueryPackage.Load(tempFile);
+                File.Delete(tempFile);
             }
             else
             {
@@ -387,11 +388,22 @@ namespace ECMCommander.Configuration
             fileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(fileName), System.IO.Path.GetFileNameWithoutExtension(fileName) + ".xml");
 
             this.Save(fileName);
-            // The temp file is deleted afterwards only if the upload does not throw.
-            loadSaveOperation(packageName, userId, ixWrapper, true, ref fileName);
-
-            // delete named temp file afterwards
-            File.Delete(fileName);
+            // The temp file is deleted afterwards, also when the upload throws; then the package
+            // is marked as changed again, since the repository does not hold it.
+            try
+            {
+                loadSaveOperation(packageName, userId, ixWrapper, true, ref fileName);
+            }
+            catch
+            {
+                this.IsDirty = true;
+                throw;
+            }
+            finally
+            {
+                // delete named temp file afterwards
+                File.Delete(fileName);
+            }
 
         }
     }

@@ -49,7 +49,7 @@ namespace ECMCommander.Configuration
         public static UserSettings GetDefault()
         {
             // The per-user settings path under %APPDATA% is expanded here, and it is also kept
-            // when the file is missing or fails to load.
+            // when the file is missing or fails to parse.
             string fileName = Environment.ExpandEnvironmentVariables(@"%APPDATA%\ExampleVendor\ECMCommander\usersettings.xml");
             UserSettings result = new UserSettings();
             result.m_fileName = fileName;
@@ -57,11 +57,12 @@ namespace ECMCommander.Configuration
             {
                 try
                 {
-                    // A read or parse failure is swallowed and leaves the empty settings object,
-                    // which has no default template; on success FromFile sets the file name.
+                    // A parse failure is swallowed and leaves the empty settings object, which has
+                    // no default template; on success FromFile sets the file name. A file that
+                    // cannot be read throws, so that no Save overwrites the templates it holds.
                     result = FromFile(fileName);
                 }
-                catch (Exception)
+                catch (InvalidOperationException)
                 {
 
                 }

@@ -42,7 +42,7 @@ namespace ECMCommander.Configuration.Tests
         }
 
         [Fact]
-        public void MissingOrMalformedFileGivesAnEmptyManagerBoundToIt()
+        public void MissingOrMalformedFileGivesAnEmptyManagerAndALockedOneThrows()
         {
             File.WriteAllText(TempFile("broken.xml"), "<configuration><profiles>");
 
@@ -51,6 +51,11 @@ namespace ECMCommander.Configuration.Tests
                 ConnectionProfileManager manager = ConnectionProfileManager.FromFile(TempFile(name));
                 Assert.Empty(manager.Profiles);
                 Assert.Equal(TempFile(name), manager.FileName);
+            }
+
+            using (new FileStream(TempFile("broken.xml"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.Throws<IOException>(() => ConnectionProfileManager.FromFile(TempFile("broken.xml")));
             }
         }
 
@@ -95,7 +100,8 @@ namespace ECMCommander.Configuration.Tests
         public void PasswordIsStoredEncryptedAndNotEncryptedTwice()
         {
             ConnectionProfileManager manager = new ConnectionProfileManager();
-            manager.Profiles.Add(new ConnectionProfile { ProfileName = "Secret", Password = "s3cr3t-Pässword" });
+            manager.Profiles.Add(new ConnectionProfile { ProfileName = "Secret", Password = "s3cr3t-Pässword", ClientSecret = "s3cr3t-client", DBPassword = "s3cr3t-db", CertificatePassword = "s3cr3t-cert" });
+            manager.CredentialCache.Add(new Credentials { Name = "mail", Password = "s3cr3t-mail" });
             manager.Profiles.Add(new ConnectionProfile { ProfileName = "Empty", Password = "" });
             manager.Save(TempFile("profilemanager.xml"));
 
@@ -108,8 +114,15 @@ namespace ECMCommander.Configuration.Tests
             ConnectionProfileManager reloaded = ConnectionProfileManager.FromFile(TempFile("profilemanager.xml"));
             Assert.Equal(loaded.Profiles["Secret"].Password, reloaded.Profiles["Secret"].Password);
             Assert.Equal("s3cr3t-Pässword", reloaded.Profiles["Secret"].PasswordDecrypted);
+            Assert.Equal("s3cr3t-client", reloaded.Profiles["Secret"].ClientSecret);
+            Assert.Equal("s3cr3t-db", reloaded.Profiles["Secret"].DBPassword);
+            Assert.Equal("s3cr3t-cert", reloaded.Profiles["Secret"].CertificatePassword);
+            Assert.Equal("s3cr3t-mail", reloaded.CredentialCache[0].Password);
             Assert.Equal("", reloaded.Profiles["Empty"].Password);
             Assert.Equal("", reloaded.Profiles["Empty"].PasswordDecrypted);
+
+            File.WriteAllText(TempFile("old.xml"), "<configuration><profiles><profile><profilename>Old</profilename><clientsecret>clear</clientsecret></profile></profiles></configuration>");
+            Assert.Equal("clear", ConnectionProfileManager.FromFile(TempFile("old.xml")).Profiles["Old"].ClientSecret);
         }
     }
 }

@@ -30,6 +30,11 @@ namespace ECMCommander.Configuration.Tests
                 Assert.Equal("Standard", loaded.LastMailTemplate);
                 Assert.Equal(new[] { "a@example.org" }, loaded.MailTemplates.GetByName("REMINDER").Recipients);
                 Assert.Null(loaded.MailTemplates.GetByName("Missing"));
+
+                using (new FileStream(settings.FileName, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    Assert.Throws<IOException>(() => UserSettings.GetDefault());
+                }
             }
             finally
             {
