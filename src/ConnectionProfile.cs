@@ -43,9 +43,9 @@ namespace ECMCommander.Configuration
             bool isFound = false;
             url = url.Trim();
 
-            foreach (object i in this.InnerList)
+            foreach (ConnectionProfile profile in this.InnerList)
             {
-                if (((ConnectionProfile)i).IndexServerURL == url)
+                if (profile.IndexServerURL == url)
                 {
                     isFound = true;
                     break;
