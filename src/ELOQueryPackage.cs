@@ -280,8 +280,6 @@ namespace ECMCommander.Configuration
                 }
                 else
                 {
-                    ELOTransferStatus ts = new ELOTransferStatus();
-
                     // An existing package is stored as a new version of the same object; otherwise
                     // a new document named after the package is created in the user folder.
                     if (!string.IsNullOrEmpty(tempFilePath))

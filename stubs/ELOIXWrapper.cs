@@ -9,13 +9,6 @@ using System.Linq;
 namespace Sysworx.Runtime.Wrappers.ELOIndexServerBS
 {
     /// <summary>
-    /// Status object of a transfer. ELOQueryPackage only creates it.
-    /// </summary>
-    public class ELOTransferStatus
-    {
-    }
-
-    /// <summary>
     /// Repository access for one active user, in a folder on disk.
     /// </summary>
     public class ELOIXWrapper
