@@ -251,7 +251,7 @@ namespace ECMCommander.Configuration
             if (!string.IsNullOrEmpty(packagePath))
             {
 
-                string tempFilePath = ixWrapper.LookupRepositoryPath(packageName, ELOIXWrapper.ELODelimiter, false, String.Empty, string.Empty, packagePath, false);
+                string packageDocumentPath = ixWrapper.LookupRepositoryPath(packageName, ELOIXWrapper.ELODelimiter, false, String.Empty, string.Empty, packagePath, false);
 
                 if (!saveMode)
                 {
@@ -266,10 +266,10 @@ namespace ECMCommander.Configuration
                     // with the path it actually wrote.
                     fileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(fileName), System.IO.Path.GetFileNameWithoutExtension(fileName));
 
-                    if (!string.IsNullOrEmpty(tempFilePath))
+                    if (!string.IsNullOrEmpty(packageDocumentPath))
                     {
                         // load query package
-                        ixWrapper.DownloadDocument(tempFilePath, ref fileName);
+                        ixWrapper.DownloadDocument(packageDocumentPath, ref fileName);
                     }
                     else
                     {
@@ -282,14 +282,14 @@ namespace ECMCommander.Configuration
                 {
                     // An existing package is stored as a new version of the same object; otherwise
                     // a new document named after the package is created in the user folder.
-                    if (!string.IsNullOrEmpty(tempFilePath))
+                    if (!string.IsNullOrEmpty(packageDocumentPath))
                     {
                         // save query package
-                        tempFilePath = ixWrapper.StoreDocumentVersion(tempFilePath, fileName, String.Empty);
+                        packageDocumentPath = ixWrapper.StoreDocumentVersion(packageDocumentPath, fileName, String.Empty);
                     }
                     else
                     {
-                        tempFilePath = ixWrapper.StoreDocument(fileName, null, packageName, string.Empty, DateTime.Now, DateTime.Now, "0", null, null, packagePath, String.Empty);
+                        packageDocumentPath = ixWrapper.StoreDocument(fileName, null, packageName, string.Empty, DateTime.Now, DateTime.Now, "0", null, null, packagePath, String.Empty);
                     }
                 }
             }
