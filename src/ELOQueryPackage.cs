@@ -285,11 +285,11 @@ namespace ECMCommander.Configuration
                     if (!string.IsNullOrEmpty(packageDocumentPath))
                     {
                         // save query package
-                        packageDocumentPath = ixWrapper.StoreDocumentVersion(packageDocumentPath, fileName, String.Empty);
+                        ixWrapper.StoreDocumentVersion(packageDocumentPath, fileName, String.Empty);
                     }
                     else
                     {
-                        packageDocumentPath = ixWrapper.StoreDocument(fileName, null, packageName, string.Empty, DateTime.Now, DateTime.Now, "0", null, null, packagePath, String.Empty);
+                        ixWrapper.StoreDocument(fileName, null, packageName, string.Empty, DateTime.Now, DateTime.Now, "0", null, null, packagePath, String.Empty);
                     }
                 }
             }
