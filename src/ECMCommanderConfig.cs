@@ -215,7 +215,7 @@ namespace ECMCommander.Configuration
         public int ValidAIEndPointsCount()
         {
             if (AIEndPoints != null)
-                return AIEndPoints.Where(i => i.HasAIConfigData()).ToList().Count;
+                return AIEndPoints.Count(i => i.HasAIConfigData());
             return 0;
         }
 
